@@ -1360,8 +1360,12 @@ namespace JetBrains.MelbeTra.PsiGen {
         return GetName().CompareTo(other.GetName());
       }
 
-      private string GetName() {
+      public string GetName() {
         return myName;
+      }
+
+      public string GetTypeText() {
+        return myType.GetGeneratedText();
       }
 
       public override bool Equals(object o) {

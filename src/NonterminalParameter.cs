@@ -18,7 +18,6 @@ namespace JetBrains.MelbeTra.PsiGen {
     public NonterminalParameter(string name, string type) {
       myName = name;
       myTypeText = type;
-      myType = NamedValueTypeConsts.SOURCE_ROOT_TYPE;
     }
 
     public NonterminalParameter(string name, Nonterminal nonterminal) {
@@ -41,8 +40,12 @@ namespace JetBrains.MelbeTra.PsiGen {
       return EnvironmentNames.TreeElementClassFQName;
     }
 
+    /// <summary>
+    /// A parameter given by its type text has the source root type, read when asked for: the
+    /// root types are set only after the grammar has been read.
+    /// </summary>
     public INamedValueType getType() {
-      return myType;
+      return myType ?? NamedValueTypeConsts.SOURCE_ROOT_TYPE;
     }
 
     public string getName() {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using JetBrains.MelbeTra.PsiGen.Generator;
-using JetBrains.MelbeTra.PsiGen.Grammar;
+using static JetBrains.MelbeTra.PsiGen.Grammar;
 using JetBrains.MelbeTra.PsiGen.Util;
 using NVelocity;
 

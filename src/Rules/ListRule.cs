@@ -5,7 +5,7 @@ using JetBrains.MelbeTra.PsiGen.Data;
 using JetBrains.MelbeTra.PsiGen.Generator;
 using JetBrains.MelbeTra.PsiGen.Util;
 using NVelocity;
-using Symbol = JetBrains.MelbeTra.PsiGen.Data.Symbol;
+using Symbol = JetBrains.MelbeTra.PsiGen.Symbol;
 
 namespace JetBrains.MelbeTra.PsiGen.Rules
 {
@@ -103,13 +103,13 @@ namespace JetBrains.MelbeTra.PsiGen.Rules
       Rule subrule = GetSubRule();
       HashSet<KSeq> kplus = subrule.getFirstK(k);
 
-      // Holds the first-k sequences of the element followed by one separator, the unit repeated
+      // Holds the first-k sequences of one separator followed by the element, the unit repeated
       // after the first element.
       var terminalsMulDplus = new HashSet<KSeq>();
       KSeq.Append(
           terminalsMulDplus, 
-          kplus, 
-          new HashSet<KSeq> { new KSeq(new TerminalOccurence(mySeparator)) }
+          new HashSet<KSeq> { new KSeq(new TerminalOccurence(mySeparator)) },
+          kplus
       );
 
       var kprev = new HashSet<KSeq>(kplus);

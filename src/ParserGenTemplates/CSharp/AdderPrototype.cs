@@ -1,0 +1,1 @@
+$type ${name}($type param, $type anchor);

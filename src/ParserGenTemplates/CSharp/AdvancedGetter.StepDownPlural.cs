@@ -1,0 +1,4 @@
+foreach (TreeElement node$currInd in ((${type}) node$prevInd).FindChildrenByRole<TreeElement>(${type}.${role}))
+      {
+        $nextstep
+      }

@@ -1,0 +1,1 @@
+parent.AddChild((TreeElement) child);

@@ -1,0 +1,1 @@
+parent.AddChild(CompositeElement.CreateElement(${stubpackage}.TokenType.${eltype}));

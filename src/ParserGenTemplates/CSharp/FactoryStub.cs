@@ -1,0 +1,17 @@
+namespace $stubpackage
+{
+  public static class ElementFactory
+  {
+    public static CompositeElement CreateCompositeElement(int type)
+    {
+      CompositeElement element = null;
+      switch (type)
+      {
+#foreach($c in $caselist)
+        $c
+#end
+      }
+      return element;
+    }
+  }
+}

@@ -1,0 +1,1 @@
+tokenType = GetTokenType();

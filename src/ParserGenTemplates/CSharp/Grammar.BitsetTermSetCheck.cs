@@ -1,0 +1,5 @@
+#if($checkEOF == "yes")
+(tokenType != EOF && TokenBitsets.${bitset}[tokenType])
+#else
+TokenBitsets.${bitset}[tokenType]
+#end

@@ -1,0 +1,2 @@
+if (!expect${specialChecking}()) throw new UnexpectedToken("$specialChecking expected");
+tempParsingResult = Advance();

@@ -1,0 +1,1 @@
+tempParsingResult = Match($tokentype.$termtype, $errmsg);

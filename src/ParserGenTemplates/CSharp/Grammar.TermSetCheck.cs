@@ -1,0 +1,1 @@
+#foreach($t in $tokens)$t#end

@@ -1,0 +1,9 @@
+namespace $istubpackage
+{
+  public class $visitor
+  {
+#foreach($v in $visitlist)
+    $v
+#end
+  }
+}

@@ -1,0 +1,6 @@
+$subrule1
+      while ($lookahead)
+      {
+        $seprule
+        $subrule2
+      }

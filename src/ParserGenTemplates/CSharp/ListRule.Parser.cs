@@ -1,0 +1,9 @@
+$subrule1
+$gettokentype
+while ($lookahead)
+{
+  $seprule
+  $labnull
+  $subrule2
+  $gettokentype
+}

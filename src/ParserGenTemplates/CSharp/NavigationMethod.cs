@@ -1,0 +1,5 @@
+public static $returntype ${name}($paramtype param)
+    {
+      TreeElement node = (TreeElement) param;
+      $body
+    }

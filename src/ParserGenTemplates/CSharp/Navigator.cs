@@ -1,0 +1,13 @@
+namespace $stubpackage
+{
+#if($custom == "yes")
+  public static partial class $name
+#else
+  public static class $name
+#end
+  {
+#foreach($m in $methods)
+    $m
+#end
+  }
+}

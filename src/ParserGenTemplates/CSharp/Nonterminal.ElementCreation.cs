@@ -1,0 +1,1 @@
+result = CreateElement(${stubpackage}.${typeiface}.${eltype});

@@ -1,0 +1,2 @@
+if (e.ParsingResult != null) AddChild(result, e.ParsingResult);
+e.ParsingResult = result;

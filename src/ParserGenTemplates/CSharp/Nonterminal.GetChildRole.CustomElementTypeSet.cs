@@ -1,0 +1,3 @@
+if (${typeset}[current.NodeType])
+      {
+        $rolecheck

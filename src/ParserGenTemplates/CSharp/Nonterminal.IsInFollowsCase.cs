@@ -1,0 +1,5 @@
+case ParsingContext.$context:
+#if($followcheck != "")
+  if ($followcheck) return true;
+#end
+  break;

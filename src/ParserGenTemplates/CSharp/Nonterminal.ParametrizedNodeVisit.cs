@@ -1,0 +1,10 @@
+public virtual TReturn ${visitprefix}${visit}${visitsuffix}($type param, TContext context)
+    {
+#if($customvisit != "")
+      return ${visitprefix}${customvisit}${visitsuffix}(param, context);
+#elseif($supervisit != "")
+      return ${visitprefix}${supervisit}${visitsuffix}(param, context);
+#else
+      return default(TReturn);
+#end
+    }

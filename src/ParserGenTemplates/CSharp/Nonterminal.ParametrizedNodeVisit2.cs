@@ -1,0 +1,8 @@
+public virtual void ${visitprefix}${visit}${visitsuffix}($type param, TContext context)
+    {
+#if($customvisit != "")
+      ${visitprefix}${customvisit}${visitsuffix}(param, context);
+#elseif($supervisit != "")
+      ${visitprefix}${supervisit}${visitsuffix}(param, context);
+#end
+    }

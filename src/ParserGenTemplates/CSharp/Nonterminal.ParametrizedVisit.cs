@@ -1,0 +1,1 @@
+public virtual TReturn ${visitprefix}${visit}($type param, TContext context) { return default(TReturn); }

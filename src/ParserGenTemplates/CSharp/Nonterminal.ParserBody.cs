@@ -1,0 +1,4 @@
+#if($resultasgn == "yes")
+$createelem
+#end
+$ruleparser

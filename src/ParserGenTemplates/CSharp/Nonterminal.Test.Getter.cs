@@ -1,0 +1,1 @@
+Test${type}(((${truetype}) node).${get}() as $fqsourcetype);

@@ -1,0 +1,1 @@
+foreach (var child in ((${truetype}) node).${get}()) Test${type}(child as $fqsourcetype);

@@ -1,0 +1,1 @@
+if (node is $fqsourcetype) Test${type}(($fqsourcetype) node);

@@ -1,0 +1,4 @@
+$sourceInterface ${semanticInterface}.ToTreeNode()
+    {
+      return this;
+    }

@@ -1,0 +1,1 @@
+public virtual void ${visitprefix}${visit}($type param) { }

@@ -1,0 +1,3 @@
+tempParsingResult = $parse;
+$label
+$treeadd

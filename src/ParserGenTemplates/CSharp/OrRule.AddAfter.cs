@@ -1,0 +1,1 @@
+#foreach($a in $actionlist)$a#end

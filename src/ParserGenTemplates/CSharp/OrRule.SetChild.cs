@@ -1,0 +1,7 @@
+#foreach($a in $actionlist)$a#end
+#if($create == "yes" && $singular == "yes" && $actionlist.Count != 0)
+      else
+      {
+        $subrule
+      }
+#end

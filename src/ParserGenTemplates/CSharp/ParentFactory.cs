@@ -1,0 +1,9 @@
+namespace $stubpackage
+{
+  public static class ParentFactory
+  {
+#foreach($c in $creators)
+    $c
+#end
+  }
+}

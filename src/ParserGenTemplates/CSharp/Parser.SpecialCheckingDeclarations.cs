@@ -1,0 +1,1 @@
+private partial bool expect${specialChecking}();

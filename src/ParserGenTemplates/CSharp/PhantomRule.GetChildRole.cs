@@ -1,0 +1,4 @@
+#if($roleflag == "yes")
+if (current == child) return $role;
+#end
+      $advance

@@ -1,0 +1,7 @@
+#if($optional == "yes")
+if ($name != null)
+#end
+{
+  tempParsingResult = $name;
+  $treeadd
+}

@@ -1,0 +1,8 @@
+if ($lookahead1)
+      {
+        do
+        {
+          $subrule
+        }
+        while ($lookahead2);
+      }

@@ -1,0 +1,7 @@
+do
+{
+  $labnull
+  $subrule
+  $gettokentype
+}
+while ($lookahead);

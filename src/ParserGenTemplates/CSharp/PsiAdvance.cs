@@ -1,0 +1,2 @@
+current = current.NextSibling;
+      $nullcheck

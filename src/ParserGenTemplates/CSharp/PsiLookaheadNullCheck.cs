@@ -1,0 +1,1 @@
+if (current == null) return 0;

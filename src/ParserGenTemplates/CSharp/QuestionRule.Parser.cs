@@ -1,0 +1,5 @@
+$gettokentype
+if ($lookahead)
+{
+  $subrule
+}

@@ -1,0 +1,10 @@
+if (next != null && ($lookahead))
+      {
+        $subrule
+      }
+#if($create == "yes" && $singular == "yes")
+      else
+      {
+        $subrule
+      }
+#end

@@ -1,0 +1,4 @@
+public void ${name}($type param)
+    {
+      ((TreeElement) param).Parent.RemoveChild((TreeElement) param);
+    }

@@ -1,0 +1,1 @@
+void ${name}($type param);

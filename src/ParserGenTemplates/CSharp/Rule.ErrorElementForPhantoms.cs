@@ -1,0 +1,1 @@
+tempParsingResult = CreateErrorElement($errmsg#foreach($n in $namelist), $n#end);

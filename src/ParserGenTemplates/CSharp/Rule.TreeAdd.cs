@@ -1,0 +1,1 @@
+AddChild(result, tempParsingResult);

@@ -1,0 +1,2 @@
+node = ((${type}) node).FindChildByRole(${type}.${role});
+      if (!(node is $childtype)) return param;

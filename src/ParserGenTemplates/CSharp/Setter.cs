@@ -1,0 +1,6 @@
+public $type ${name}($type param)
+    {
+      TreeElement next = FirstChild;
+      $rule
+      return param;
+    }

@@ -1,0 +1,6 @@
+#if($lookahead != "")
+while ($lookahead)
+      {
+        $subrule
+      }
+#end

@@ -1,0 +1,7 @@
+$gettokentype
+while ($lookahead)
+{
+  $labnull
+  $subrule
+  $gettokentype
+}

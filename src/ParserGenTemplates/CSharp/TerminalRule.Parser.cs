@@ -1,0 +1,3 @@
+$match
+$label
+$treeadd

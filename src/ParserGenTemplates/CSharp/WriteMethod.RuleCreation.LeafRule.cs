@@ -1,0 +1,1 @@
+AddChildBefore(CreateElement($eltype), next);

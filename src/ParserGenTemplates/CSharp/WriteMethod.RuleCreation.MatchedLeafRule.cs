@@ -1,0 +1,1 @@
+AddChildBefore((TreeElement) param, next);

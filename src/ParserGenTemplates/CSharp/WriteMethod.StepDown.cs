@@ -1,0 +1,1 @@
+var $name = (CompositeElement) ${prev}.FindChildByRole($role);
