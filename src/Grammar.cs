@@ -1113,7 +1113,7 @@ namespace JetBrains.MelbeTra.PsiGen {
         Role nextRole = null;
         List<Role> list = currNonterminal.GetRolesByConstantName(pathElem.ChildRole);
         if (!list.Any()) {
-          diagnostics.addError("Can't find role " + StringUtil.Quote(pathElem.ChildRole + " in nonterminal " + StringUtil.Quote(currNonterminal.Name)));
+          diagnostics.addError("Can't find role " + StringUtil.Quote(pathElem.ChildRole) + " in nonterminal " + StringUtil.Quote(currNonterminal.Name));
           return false;
         }
 

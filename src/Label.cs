@@ -20,9 +20,9 @@ namespace JetBrains.MelbeTra.PsiGen
     /// <summary>
     /// Returns null when no label name is given.
     /// </summary>
-    public static Label createLabel(string name, Nonterminal nonterminal, Role role)
+    public static Label createLabel(string name, Symbol symbol, Role role)
     {
-      return name == null ? null : new Label(name, nonterminal, role);
+      return name == null ? null : new Label(name, symbol, role);
     }
 
     public string getName()
@@ -35,7 +35,7 @@ namespace JetBrains.MelbeTra.PsiGen
     /// </summary>
     public INamedValueType getType()
     {
-      return NonterminalNamedValueType.createTypeForSymbol(mySymbol, myRole);
+      return mySymbol.CreateTypeFromSymbol(myRole);
     }
 
     public override bool Equals(object o)

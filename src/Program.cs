@@ -144,7 +144,7 @@ namespace JetBrains.MelbeTra.PsiGen
             nt.GeneratePsiNavigator(open(stubs, options.PsiStubsPackageName, nt.GetPsiNavigatorName()));
         }
       }
-      if (!options.SuppressVisitor)
+      if (!options.SuppressVisitor && options.VisitorClassName != "")
       {
         CodeWriter visitors = open(interfaces, options.PsiInterfacePackageName, options.VisitorClassName);
         g.GenerateVisitor(visitors);

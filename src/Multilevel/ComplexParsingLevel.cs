@@ -82,7 +82,7 @@ namespace JetBrains.MelbeTra.PsiGen.Multilevel
         operand.setSkipInTree(true);
 
         var sb = new StringBuilder();
-        sb.Append(operand.generateParser(new RenamingGeneratorHelper(helper, nonterminal, nextName), printer));
+        sb.Append(operand.generateParser(new RenamingGeneratorHelper(helper, nonterminal, nextName), printer)).Append("\n");
         sb.Append("result = (CompositeElement) tempParsingResult;\n");
 
         var alternatives = new List<Rule>();
@@ -170,10 +170,29 @@ namespace JetBrains.MelbeTra.PsiGen.Multilevel
         return rule is SequenceRule && rule.SubRules.Any() ? rule.SubRules[0] : rule;
       }
 
+      /// <summary>
+      /// A private nonterminal in the rest is inlined (into a copy), so that the multilevel
+      /// nonterminal inside it is parsed by the level too.
+      /// </summary>
       private List<Rule> GetRest()
       {
         Rule rule = myElement.Rule;
-        return rule is SequenceRule ? rule.SubRules.Skip(1).ToList() : new List<Rule>();
+        var result = new List<Rule>();
+        if (!(rule is SequenceRule))
+          return result;
+        foreach (Rule subRule in rule.SubRules.Skip(1))
+        {
+          var nonterminalRule = subRule as NonterminalRule;
+          if (nonterminalRule == null || !nonterminalRule.GetNonterminal().IsPrivate)
+          {
+            result.Add(subRule);
+            continue;
+          }
+          Rule expanded = subRule.expandPrivateNonterminals(new ParameterBinding(), new Stack<NonterminalRule>());
+          if (expanded != null)
+            result.Add(expanded);
+        }
+        return result;
       }
 
       public override bool firstHasEpsilon()
@@ -240,7 +259,7 @@ namespace JetBrains.MelbeTra.PsiGen.Multilevel
         sb.Append(generateTreeAdd(printer)).Append("\n");
         IGeneratorHelper operandHelper = new RenamingGeneratorHelper(helper, myMultilevel, myOperandFunctionName);
         foreach (Rule rule in GetRest())
-          sb.Append(rule.generateParser(operandHelper, printer));
+          sb.Append(rule.generateParser(operandHelper, printer)).Append("\n");
         sb.Append("tempParsingResult = result;\n");
         return sb.ToString();
       }

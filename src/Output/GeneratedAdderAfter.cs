@@ -136,7 +136,7 @@ namespace JetBrains.MelbeTra.PsiGen.Output
                 var psiFirst = new HashSet<Symbol>();
                 if (symbol is Nonterminal)
                 {
-                    ((Nonterminal) symbol).GetAllExtendingLeaves(psiFirst.ToList());
+                    ((Nonterminal) symbol).GetAllExtendingLeaves(psiFirst);
                 }
                 else
                 {

@@ -26,7 +26,7 @@ namespace JetBrains.MelbeTra.PsiGen.Rules
       : base(role)
     {
       myTerminal = terminal;
-      myLabel = Label.createLabel(labelName, null, role);
+      myLabel = Label.createLabel(labelName, terminal, role);
       myExclusion = exclusion;
     }
 

@@ -32,11 +32,12 @@ namespace JetBrains.MelbeTra.PsiGen.Util
 
     /// <summary>
     /// The name under which the empty array of a type is kept, e.g. "Calc.Tree.ISum" gives
-    /// "EmptySumArray".
+    /// "EmptySumArray". A type with no text, such as an abstract nonterminal without an interface
+    /// name, gives "EmptyArray".
     /// </summary>
     public static string GetVariableName(this INamedValueType type)
     {
-      string shortName = EnvironmentNames.GetShortName(type.GetGeneratedText());
+      string shortName = EnvironmentNames.GetShortName(type.GetGeneratedText() ?? "");
       return "Empty" + EnvironmentNames.UndecorateInterfaceName(shortName) + "Array";
     }
   }

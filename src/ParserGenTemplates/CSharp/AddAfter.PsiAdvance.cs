@@ -5,10 +5,3 @@ if (next != null && ($lookahead))
 #end
         next = next.NextSibling;
       }
-#if($match == "yes" && $last == "yes")
-      if (found)
-      {
-        $create
-        return param;
-      }
-#end

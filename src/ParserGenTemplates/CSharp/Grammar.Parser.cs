@@ -98,6 +98,23 @@ namespace $parserpackage
       foreach (TreeElement child in children) AddChild(error, child);
       return error;
     }
+
+    private (object Position, CompositeElement Parent, TreeElement LastChild) Mark(CompositeElement parent)
+    {
+      return (myLexer.CurrentPosition, parent, parent.LastChild);
+    }
+
+    private void Rollback((object Position, CompositeElement Parent, TreeElement LastChild) mark)
+    {
+      myLexer.CurrentPosition = mark.Position;
+      TreeElement child = mark.LastChild == null ? mark.Parent.FirstChild : mark.LastChild.NextSibling;
+      while (child != null)
+      {
+        TreeElement next = child.NextSibling;
+        mark.Parent.RemoveChild(child);
+        child = next;
+      }
+    }
 #foreach($s in $specialCheckList)
 
     $s

@@ -1,7 +1,7 @@
 public virtual void ${visitprefix}${visit}${visitsuffix}($type param)
     {
 #if($customvisit != "")
-      ${visitprefix}${customvisit}${visitsuffix}(param);
+      ${customvisit}(param);
 #elseif($supervisit != "")
       ${visitprefix}${supervisit}${visitsuffix}(param);
 #end

@@ -1,7 +1,7 @@
 public virtual TReturn ${visitprefix}${visit}${visitsuffix}($type param, TContext context)
     {
 #if($customvisit != "")
-      return ${visitprefix}${customvisit}${visitsuffix}(param, context);
+      return ${customvisit}(param, context);
 #elseif($supervisit != "")
       return ${visitprefix}${supervisit}${visitsuffix}(param, context);
 #else

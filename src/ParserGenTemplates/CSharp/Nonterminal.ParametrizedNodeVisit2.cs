@@ -1,7 +1,7 @@
 public virtual void ${visitprefix}${visit}${visitsuffix}($type param, TContext context)
     {
 #if($customvisit != "")
-      ${visitprefix}${customvisit}${visitsuffix}(param, context);
+      ${customvisit}(param, context);
 #elseif($supervisit != "")
       ${visitprefix}${supervisit}${visitsuffix}(param, context);
 #end

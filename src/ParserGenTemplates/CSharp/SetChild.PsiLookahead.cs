@@ -1,1 +1,1 @@
-next.NodeType == $type
+next != null && next.NodeType == $type

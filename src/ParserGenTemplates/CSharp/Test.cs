@@ -1,6 +1,6 @@
 namespace $stubpackage
 {
-  public class PsiTest
+  public partial class PsiTest
   {
     public void TestTokenNode(object node) { }
 #foreach($t in $testlist)
