@@ -253,7 +253,7 @@ namespace JetBrains.MelbeTra.PsiGen.Output
                 // each separator; any state change from the first visit already applies to the
                 // second.
                 context.Put("subrule1", subrule.accept(this));
-                context.Put("lookahead", Rule.GeneratePsiLookahead(r.getSeparator(), myContext.getCodeWriter(), false));
+                context.Put("lookahead", Rule.GeneratePsiLookahead(r.getSeparator(), myContext.getCodeWriter(), true));
                 context.Put("seprule", r.getSeparatorRule().accept(this));
                 context.Put("subrule2", subrule.accept(this));
                 return myContext.getCodeWriter().ExpandTemplateToString("ListRule.GetChildRole", context);

@@ -160,6 +160,20 @@ namespace JetBrains.MelbeTra.PsiGen.Rules
       return result;
     }
 
+    /// <summary>
+    /// The last sub-rule ends the sequence, and so does each one before it while everything after
+    /// it can be missing from the tree.
+    /// </summary>
+    public override void GetTrailingLeafRules(ICollection<Rule> collection)
+    {
+      for (int i = SubRules.Count - 1; i >= 0; i--)
+      {
+        SubRules[i].GetTrailingLeafRules(collection);
+        if (!SubRules[i].psiFirstHasEpsilon())
+          break;
+      }
+    }
+
     public override object accept(RuleVisitor visitor)
     {
       return visitor.VisitSequenceRule(this);

@@ -21,13 +21,13 @@ public virtual $returntype ${name}()
     {
 #end
       TreeElement node = this;
-      $body
+$body
     }
 #if($multiple == "yes")
 
     public virtual JetBrains.MelbeTra.Psi.Tree.TreeNodeEnumerable<$returntype> ${name}Enumerable()
     {
       TreeElement node = this;
-      $bodyEnumerable
+$bodyEnumerable
     }
 #end

@@ -2,7 +2,7 @@ using JetBrains.MelbeTra.Psi.ExtensionsAPI.Tree;
 
 namespace $parserpackage
 {
-  public #if($abstract == "yes")abstract #end partial class $parser
+  public #if($abstract == "yes")abstract #{end}partial class $parser
   {
     private const int EOF = 0;
 

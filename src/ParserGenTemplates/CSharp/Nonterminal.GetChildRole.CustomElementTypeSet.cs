@@ -1,3 +1,3 @@
 if (${typeset}[current.NodeType])
       {
-        $rolecheck
+$rolecheck

@@ -1,8 +1,10 @@
 public override short GetChildRole($type child)
     {
 #if($determined == "yes")
-      short role;
-      if (ourChildRoles.TryGetValue(child.NodeType, out role)) return role;
+      foreach (var pair in ourChildRoles)
+      {
+        if (pair.NodeType == child.NodeType) return pair.Role;
+      }
 #end
 #if($general == "yes")
       $type current = FirstChild;
@@ -13,10 +15,10 @@ public override short GetChildRole($type child)
     }
 #if($determined == "yes")
 
-    private static readonly System.Collections.Generic.Dictionary<int, short> ourChildRoles = new System.Collections.Generic.Dictionary<int, short>
+    private static readonly (int NodeType, short Role)[] ourChildRoles =
     {
 #foreach($r in $roles)
-      { $r },
+      ($r),
 #end
     };
 #end

@@ -1,1 +1,1 @@
-#if($private == "yes")private#elseif($protected == "yes")protected#else public#end#if($abstract == "yes") abstract#end $returntype $name(#if($private == "yes")CompositeElement result#end#foreach($p in $paramlist)$p#end)
+#if($private == "yes")private#elseif($protected == "yes")protected#{else}public#end#if($abstract == "yes") abstract#end $returntype $name(#if($private == "yes")CompositeElement result#end#foreach($p in $paramlist)$p#end)
