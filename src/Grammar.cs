@@ -170,7 +170,7 @@ namespace JetBrains.MelbeTra.PsiGen {
 
     private bool IsParserClassAbstract() {
       foreach (var nonterminal in GetNonterminals()) {
-        if (nonterminal.IsAbstract) {
+        if (nonterminal.IsAbstract || nonterminal.IsCustomParseFunction || nonterminal.IsNoInternalParseFunction) {
           return true;
         }
       }

@@ -112,7 +112,7 @@ namespace JetBrains.MelbeTra.PsiGen
       foreach (TerminalOccurence terminalOccurence in sortedTermset)
       {
         var terminal = terminalOccurence.getTerminal();
-        tokenTypes.Add(myGrammar.Options.PsiStubsPackageName
+        tokenTypes.Add(myGrammar.Options.GetTokenTypePackageName()
                        + "." + terminal.GetTypeInterfaceName() + "." + terminal.GetElementType());
       }
 

@@ -1539,7 +1539,7 @@ namespace JetBrains.MelbeTra.PsiGen
         }
         private string GenerateParserFunctionHeader(IParserBodyGenerator parserBodyGenerator, CodeWriter printer)
         {
-            return GenerateParserFunctionHeader(IsAbstract || IsCustomParseFunction, false, parserBodyGenerator.GetParsingFunctionName(), printer);
+            return GenerateParserFunctionHeader(IsAbstract || IsCustomParseFunction || IsNoInternalParseFunction, false, parserBodyGenerator.GetParsingFunctionName(), printer);
         }
 
         public string GenerateParserFunction(IParserBodyGenerator parserBodyGenerator, bool generateInterfaceParser, IGeneratorHelper helper, CodeWriter printer)

@@ -34,6 +34,17 @@ group : LPAREN ( expr<ITEM, Items> )* RPAREN ;
     }
 
     [Test]
+    public void TheReadmeExampleGeneratesCSharpThatParses()
+    {
+      string example = Path.Combine(TestContext.CurrentContext.TestDirectory, "../../../../../examples/calc.psi");
+      RunResult run = GeneratorRun.Run(File.ReadAllText(example));
+      Assert.AreEqual(0, run.ExitCode, run.Err);
+      Assert.AreEqual("", run.Err);
+      foreach (string file in run.Files)
+        GeneratorRun.AssertParses(run.Read(file));
+    }
+
+    [Test]
     public void ReportsAnUndefinedNonterminalWithItsLineAndWritesNothing()
     {
       RunResult run = GeneratorRun.Run("a : B;\nb : c;\n");

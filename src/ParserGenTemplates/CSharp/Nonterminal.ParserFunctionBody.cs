@@ -32,7 +32,9 @@ $header
 #end
     }
 #end
-    $!errhanging
+#if($errhanging)
+    $errhanging
+#end
 #if($errhandling == "yes")
     ${errhandler}(result, e.Message);
 #else
