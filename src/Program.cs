@@ -55,32 +55,37 @@ namespace JetBrains.MelbeTra.PsiGen
       CommandLineArgs = arguments;
 
       Grammar grammar = null;
+      Dictionary<string, StringWriter> outputs = null;
+      Exception failure = null;
       try
       {
         ParserGen.init();
         grammar = GrammarParsing.Parse(File.ReadAllText(arguments.GrammarFile));
         if (grammar == null)
           return 1;
-        var outputs = Generate(grammar);
-        Report(grammar.GetDiagnostics());
-        if (outputs == null || grammar.GetDiagnostics().hasErrors())
-          return 1;
-        foreach (KeyValuePair<string, StringWriter> output in outputs)
-        {
-          Directory.CreateDirectory(Path.GetDirectoryName(output.Key));
-          File.WriteAllText(output.Key, output.Value.ToString());
-        }
-        return 0;
+        outputs = Generate(grammar);
       }
       catch (Exception e)
       {
-        if (grammar != null)
-          Report(grammar.GetDiagnostics());
-        ErrorWriter.WriteLine(GetCscMessage(new Diagnostics.Error(0, e.Message)));
+        failure = e;
+      }
+      if (grammar != null)
+        Report(grammar.GetDiagnostics());
+      if (failure != null)
+      {
+        ErrorWriter.WriteLine(GetCscMessage(new Diagnostics.Error(0, failure.Message)));
         if (arguments.Verbose)
-          ErrorWriter.WriteLine(e.StackTrace);
+          ErrorWriter.WriteLine(failure.StackTrace);
         return 1;
       }
+      if (outputs == null || grammar.GetDiagnostics().hasErrors())
+        return 1;
+      foreach (KeyValuePair<string, StringWriter> output in outputs)
+      {
+        Directory.CreateDirectory(Path.GetDirectoryName(output.Key));
+        File.WriteAllText(output.Key, output.Value.ToString());
+      }
+      return 0;
     }
 
     private static void Report(Diagnostics diagnostics)
