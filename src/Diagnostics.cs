@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using JetBrains.MelbeTra.PsiGen.Generator;
 
 namespace JetBrains.MelbeTra.PsiGen
@@ -27,7 +28,6 @@ namespace JetBrains.MelbeTra.PsiGen
     }
 
     private readonly List<Error> myMessages = new List<Error>();
-    private int myErrorsCount;
 
     /// <summary>
     /// Every error and warning in the order they were recorded.
@@ -45,7 +45,6 @@ namespace JetBrains.MelbeTra.PsiGen
     public void addError(int line, string message)
     {
       myMessages.Add(new Error(line, message));
-      myErrorsCount++;
     }
 
     public void addError(GrammarNode node, string message)
@@ -65,12 +64,12 @@ namespace JetBrains.MelbeTra.PsiGen
 
     public int errorsCount()
     {
-      return myErrorsCount;
+      return myMessages.Count(message => !message.IsWarning);
     }
 
     public bool hasErrors()
     {
-      return myErrorsCount > 0;
+      return errorsCount() > 0;
     }
 
     /// <summary>
