@@ -125,7 +125,6 @@ namespace JetBrains.MelbeTra.PsiGen
       g.GenerateFactory(open(options.PsiStubsTargetSubdir, options.PsiStubsPackageName, options.FactoryClassName));
       g.AddAllFirstBitsets(TargetLanguage.CreateCodeWriter(new StringWriter()));
 
-      g.ElminateRecursion();
       g.PrepareForPsiGeneration();
       if (!g.ValidatePsi())
         return null;

@@ -207,6 +207,27 @@ namespace JetBrains.MelbeTra.PsiGen.Output
             }
 
             /// <summary>
+            /// A list keeps element, separator, element: with no anchor the new element goes first,
+            /// followed by a separator when the list has an element; after an anchor, a separator and
+            /// then the new element are inserted.
+            /// </summary>
+            public override object VisitListRule(ListRule r)
+            {
+                if (!r.Equals(myRuleOfInterest)) return base.VisitListRule(r);
+                var context = new VelocityContext();
+                context.Put("lookahead", Rule.GeneratePsiLookahead(myOwner.myStartNonterminal.Grammar, r.GetSubRule().GetPsiFirst(), myContext.getCodeWriter(), true));
+                context.Put("separatorlookahead", Rule.GeneratePsiLookahead(r.getSeparator(), myContext.getCodeWriter(), true));
+                enterRuleOfInterest();
+                context.Put("create", generateRuleCreation(myRuleToCreate, myRule));
+                context.Put("separator", generateRuleCreation(r.getSeparatorRule(), myRule));
+                context.Put("subrule1", r.GetSubRule().accept(this));
+                context.Put("seprule", r.getSeparatorRule().accept(this));
+                context.Put("subrule2", r.GetSubRule().accept(this));
+                leaveRuleOfInterest();
+                return myContext.getCodeWriter().ExpandTemplateToString("ListRule.AddAfter", context);
+            }
+
+            /// <summary>
             /// Builds an if/else-if chain on each alternative's lookahead; alternatives with an
             /// empty lookahead are dropped because they cannot be told apart.
             /// </summary>

@@ -1,3 +1,5 @@
+using JetBrains.MelbeTra.Psi.ExtensionsAPI.Tree;
+
 namespace $stubpackage
 {
   public static class ElementFactory
