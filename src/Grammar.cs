@@ -1192,6 +1192,10 @@ namespace JetBrains.MelbeTra.PsiGen {
         testList.Add(nonterminal.GenerateTest(writer));
       }
       context.Put("testlist", testList);
+      context.Put("roottypes", new[] { EnvironmentNames.PsiElementClassFQName, EnvironmentNames.SemanticPsiElementClassFqName }
+                                 .Where(name => name != "")
+                                 .Select(name => EnvironmentNames.UndecorateInterfaceName(EnvironmentNames.GetShortName(name)))
+                                 .Distinct().ToList());
       context.Put("stubpackage", Options.PsiStubsPackageName);
 
       writer.ExpandTemplate("Test", context);

@@ -1758,7 +1758,7 @@ namespace JetBrains.MelbeTra.PsiGen
                 {
                     continue;
                 }
-                if (!(method is GeneratedGetter) && !(method is GeneratedAdvancedGetter))
+                if (!(method is GeneratedGetter) && !(method is GeneratedAdvancedGetter) || method is GeneratedAdvancedGetter && ((GeneratedAdvancedGetter) method).IsHidden())
                 {
                     continue;
                 }

@@ -133,8 +133,7 @@ namespace JetBrains.MelbeTra.PsiGen
       string stubs = options.PsiStubsTargetSubdir;
       foreach (Nonterminal nt in g.GetNonterminals())
       {
-        bool ownSemanticInterface = nt.HasSemanticInterface() && !nt.HasExternalSemanticInterface
-                                    && nt.GetSemanticPsiInterfaceStubName() != nt.GetSourcePsiInterfaceName();
+        bool ownSemanticInterface = nt.HasSemanticInterface() && nt.GetSemanticPsiInterfaceStubName() != nt.GetSourcePsiInterfaceName();
         if (!nt.IsPrivate && !nt.IsAuxiliary() && !nt.IsAbstract && !nt.IsNoInterface)
           nt.GenerateSourcePsiInterfaceStub(open(interfaces, options.PsiInterfacePackageName, nt.GetSourcePsiInterfaceName()));
         if (ownSemanticInterface)

@@ -60,6 +60,11 @@ namespace JetBrains.MelbeTra.PsiGen.Output
             return path.PathElements.Count() == 0;
         }
 
+        public bool IsHidden()
+        {
+            return myIsHidden;
+        }
+
         /// <summary>
         /// A path whose part after the start nonterminal is empty only climbs upward.
         /// </summary>

@@ -5,11 +5,14 @@ namespace JetBrains.MelbeTra.PsiGen.Output
 {
   /// <summary>
   /// Collects method prototypes for one interface; names in myPulledUpMethods are declared by a
-  /// super-interface and are skipped on output.
+  /// super-interface and are skipped on output, unless several super-interfaces declare them
+  /// (myRedeclaredMethods): those are declared again with "new", so that a call is not ambiguous.
   /// </summary>
   public class GeneratedInterface
   {
     private readonly HashSet<string> myPulledUpMethods = new HashSet<string>();
+
+    private readonly HashSet<string> myRedeclaredMethods = new HashSet<string>();
 
     private Dictionary<string, GeneratedMethod> myMethods = new Dictionary<string, GeneratedMethod>();
 
@@ -48,10 +51,12 @@ namespace JetBrains.MelbeTra.PsiGen.Output
       foreach (GeneratedMethod method in GetMethods())
       {
         // Pulled-up methods stay in myMethods for intersection but are not re-declared here.
-        if (myPulledUpMethods.Contains(method.getName())) continue;
-        result.Add(method.generatePrototype(printer));
+        if (myPulledUpMethods.Contains(method.getName()) && !myRedeclaredMethods.Contains(method.getName())) continue;
+        string modifier = myRedeclaredMethods.Contains(method.getName()) ? "new " : "";
+        result.Add(modifier + method.generatePrototype(printer));
         // Adds an empty string for single-valued getters, so the list can hold blank entries.
-        result.Add(method.generatePrototypeEnumerable(printer));
+        string enumerable = method.generatePrototypeEnumerable(printer);
+        result.Add(enumerable == "" ? "" : modifier + enumerable);
       }
 
       return result;
@@ -93,7 +98,8 @@ namespace JetBrains.MelbeTra.PsiGen.Output
 
     public void pullUpMethod(GeneratedMethod method)
     {
-      myPulledUpMethods.Add(method.getName());
+      if (!myPulledUpMethods.Add(method.getName()))
+        myRedeclaredMethods.Add(method.getName());
     }
 
     public void pullUpMethods(GeneratedInterface superInterface)

@@ -53,6 +53,7 @@ namespace JetBrains.MelbeTra.PsiGen
       {
         Console.SetOut(oldOut);
         Program.ErrorWriter = oldErr;
+        EnvironmentNames.ResetValues();
       }
       string[] files = Directory.Exists(outputFolder)
                          ? Directory.GetFiles(outputFolder, "*", SearchOption.AllDirectories)
