@@ -9,7 +9,6 @@ namespace JetBrains.MelbeTra.Psi.Tree
 {
   public interface ITokenNode
   {
-    string Text { get; }
   }
 
   public class TreeNodeCollection<T> : IReadOnlyList<T>

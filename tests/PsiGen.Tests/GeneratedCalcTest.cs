@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -57,7 +58,7 @@ namespace JetBrains.MelbeTra.PsiGen
       Assert.AreEqual("2", GeneratedCode.Text(power.Base()));
       Assert.AreEqual("3 ^ 4", GeneratedCode.Text(power.Exponent()));
       Assert.AreEqual("3", GeneratedCode.Text(power.Exponent().Base()));
-      Assert.AreEqual(new[] { "- 5", "( 6 )", "7 %" }, ((System.Collections.Generic.IEnumerable<object>) print.Arguments()).Select(GeneratedCode.Text));
+      Assert.AreEqual(new[] { "- 5", "( 6 )", "7 %" }, ((IEnumerable<object>) print.Arguments()).Select(GeneratedCode.Text));
       Assert.AreEqual(2, print.Commas().Count);
 
       dynamic value = Parser("8").parseNumberExpression();
@@ -90,11 +91,11 @@ namespace JetBrains.MelbeTra.PsiGen
       dynamic x = Parser("9").parseNumberExpression(), first = Parser("0").parseNumberExpression();
       print.AddArgumentAfter(x, print.Arguments()[0]);
       print.AddArgumentAfter(first, null);
-      var types = new System.Collections.Generic.List<int>();
+      var types = new List<int>();
       for (TreeElement child = print.FirstChild; child != null; child = child.NextSibling)
         types.Add(child.NodeType);
       Assert.AreEqual(new[] { "PRINT", "NUMBER_EXPRESSION", "COMMA", "NUMBER_EXPRESSION", "COMMA", "NUMBER_EXPRESSION", "COMMA", "NUMBER_EXPRESSION", "SEMICOLON" }.Select(Type), types);
-      Assert.AreEqual(new[] { "0", "1", "9", "2" }, ((System.Collections.Generic.IEnumerable<object>) print.Arguments()).Select(GeneratedCode.Text));
+      Assert.AreEqual(new[] { "0", "1", "9", "2" }, ((IEnumerable<object>) print.Arguments()).Select(GeneratedCode.Text));
     }
 
     [Test]
