@@ -1758,7 +1758,8 @@ namespace JetBrains.MelbeTra.PsiGen
                 {
                     continue;
                 }
-                if (!(method is GeneratedGetter) && !(method is GeneratedAdvancedGetter) || method is GeneratedAdvancedGetter && ((GeneratedAdvancedGetter) method).IsHidden())
+                if (!(method is GeneratedGetter) && !(method is GeneratedAdvancedGetter)
+                    || method is GeneratedAdvancedGetter && ((GeneratedAdvancedGetter) method).IsHidden())
                 {
                     continue;
                 }

@@ -50,7 +50,8 @@ namespace JetBrains.MelbeTra.PsiGen.Output
       // sort methods with core comparator
       foreach (GeneratedMethod method in GetMethods())
       {
-        // Pulled-up methods stay in myMethods for intersection but are not re-declared here.
+        // Pulled-up methods stay in myMethods for intersection but are not re-declared here, unless
+        // several super-interfaces declare them.
         if (myPulledUpMethods.Contains(method.getName()) && !myRedeclaredMethods.Contains(method.getName())) continue;
         string modifier = myRedeclaredMethods.Contains(method.getName()) ? "new " : "";
         result.Add(modifier + method.generatePrototype(printer));
