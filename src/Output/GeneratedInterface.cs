@@ -52,8 +52,9 @@ namespace JetBrains.MelbeTra.PsiGen.Output
       {
         // Pulled-up methods stay in myMethods for intersection but are not re-declared here, unless
         // several super-interfaces declare them.
-        if (myPulledUpMethods.Contains(method.getName()) && !myRedeclaredMethods.Contains(method.getName())) continue;
-        string modifier = myRedeclaredMethods.Contains(method.getName()) ? "new " : "";
+        bool redeclared = myRedeclaredMethods.Contains(method.getName());
+        if (myPulledUpMethods.Contains(method.getName()) && !redeclared) continue;
+        string modifier = redeclared ? "new " : "";
         result.Add(modifier + method.generatePrototype(printer));
         // Adds an empty string for single-valued getters, so the list can hold blank entries.
         string enumerable = method.generatePrototypeEnumerable(printer);

@@ -34,11 +34,13 @@ namespace JetBrains.MelbeTra.PsiGen
 
     private dynamic Parser(string text)
     {
-      string[] names = { "let LET", "print PRINT", "= EQ", "+ PLUS", "^ POWER", "- MINUS", ", COMMA", "; SEMICOLON",
-                         "( LPARENTH", ") RPARENTH", "% PERCENT" };
+      var names = new Dictionary<string, string>
+        {
+          { "let", "LET" }, { "print", "PRINT" }, { "=", "EQ" }, { "+", "PLUS" }, { "^", "POWER" }, { "-", "MINUS" },
+          { ",", "COMMA" }, { ";", "SEMICOLON" }, { "(", "LPARENTH" }, { ")", "RPARENTH" }, { "%", "PERCENT" }
+        };
       var tokens = Regex.Matches(text, @"\w+|\S").Select(m => m.Value).Select(
-        token => (Type(names.Select(n => n.Split(' ')).FirstOrDefault(n => n[0] == token)?[1]
-                       ?? (char.IsDigit(token[0]) ? "NUMBER" : "IDENTIFIER")), token)).ToList();
+        token => (Type(names.GetValueOrDefault(token, char.IsDigit(token[0]) ? "NUMBER" : "IDENTIFIER")), token)).ToList();
       return Activator.CreateInstance(myCode.GetType("Calc.Parsing.CalcParser"), new TokenListLexer(tokens));
     }
 
