@@ -673,10 +673,10 @@ namespace JetBrains.MelbeTra.PsiGen {
           var newParentSubrules = new List<Rule>();
           var newRule = new OrRule();
           // The replacement keeps the alternatives of nt2 up to, but not including, the first one
-          // that refers back to the recursive nonterminal. Every alternative is cast to
-          // NonterminalRule, so a different alternative kind yields null here.
+          // that refers back to the recursive nonterminal. An alternative of another kind than
+          // NonterminalRule never refers back, so it is kept.
           foreach (var r in nt2.Rule.SubRules) {
-            if ((r as NonterminalRule).GetNonterminal() == nonterminal) break;
+            if ((r as NonterminalRule)?.GetNonterminal() == nonterminal) break;
             newRule.addSubRule(r);
           }
           // The reference is swapped in place inside its parent, so the position of the
@@ -809,15 +809,16 @@ namespace JetBrains.MelbeTra.PsiGen {
       private HashSet<Derivation> Paths { get; set; }
 
       /// <summary>
-      /// The stack enumerates from the top, so walking indexes from Count-1 down visits edges from
-      /// the root toward the target. Once a multiple rule is passed, every later entry is marked
-      /// multiple; private and interface nonterminals are left out.
+      /// The stack enumerates from the top, where the edge nearest the root was pushed last, so
+      /// walking indexes from 0 up visits edges from the root toward the target. Once a multiple
+      /// rule is passed, every later entry is marked multiple; private and interface nonterminals
+      /// are left out.
       /// </summary>
       public void AddPath(Stack<GrammarEdge> path) {
         var list = new List<Derivation.DerivationEntry>();
 
         var multiple = false;
-        for (var i = path.Count() - 1; i >= 0; i--) {
+        for (var i = 0; i < path.Count(); i++) {
           var node = path.ElementAt(i).getStart();
           if (node is Nonterminal) {
             var nt = (Nonterminal) node;

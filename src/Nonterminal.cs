@@ -2151,6 +2151,14 @@ namespace JetBrains.MelbeTra.PsiGen
                 return method;
             }
 
+            private static void AddTagged(Dictionary<string, GeneratedMethod> to, string tag, GeneratedMethod method)
+            {
+                if (tag != null)
+                {
+                    to.Add(tag, method);
+                }
+            }
+
             public void AddImplicitMethods()
             {
                 HashSet<GeneratedMethod> semImplicit = new HashSet<GeneratedMethod>();
@@ -2163,9 +2171,9 @@ namespace JetBrains.MelbeTra.PsiGen
                         continue;
                     }
                     String methodName = method.getSingularName();
-                    // The tag is the child role only for single-step paths and null otherwise.
-                    // Adding to these maps with Add throws if two semantic getters produce the
-                    // same tag.
+                    // The tag is the child role only for single-step paths and null otherwise; a
+                    // null tag is not entered in the maps. Adding to these maps with Add throws if
+                    // two semantic getters produce the same tag.
                     string tag = method.GrammarPath.PathElements.Count == 1 ? method.GrammarPath.LastElement.ChildRole : null;
                     myNavigatorClass.AddMethod(new GeneratedNavigationMethod(methodName, method.GrammarPath, method.getReturnType().Item1, true));
 
@@ -2175,14 +2183,14 @@ namespace JetBrains.MelbeTra.PsiGen
                         Tuple<INamedValueType, bool> info = NonterminalUtil.GetSingularType(method.getReturnType());
                         if (!GetOwner().Grammar.Options.GenerateWorkingPsi)
                         {
-                            myConstantNameToAdderAfterMap.Add(tag, AddMethod(semImplicit, new GeneratedAdderAfter(owner, methodName, info, method)));
-                            myConstantNameToAdderBeforeMap.Add(tag, AddMethod(semImplicit, new GeneratedAdderBefore(owner, methodName, info, method)));
-                            myConstantNameToRemoverMap.Add(tag, AddMethod(semImplicit, new GeneratedRemover(owner, methodName, info, method)));
+                            AddTagged(myConstantNameToAdderAfterMap, tag, AddMethod(semImplicit, new GeneratedAdderAfter(owner, methodName, info, method)));
+                            AddTagged(myConstantNameToAdderBeforeMap, tag, AddMethod(semImplicit, new GeneratedAdderBefore(owner, methodName, info, method)));
+                            AddTagged(myConstantNameToRemoverMap, tag, AddMethod(semImplicit, new GeneratedRemover(owner, methodName, info, method)));
                         }
                     }
                     else
                     {
-                        myConstantNameToSetterMap.Add(tag, AddMethod(semImplicit, new GeneratedSetter(owner, methodName, method.getReturnType(), method)));
+                        AddTagged(myConstantNameToSetterMap, tag, AddMethod(semImplicit, new GeneratedSetter(owner, methodName, method.getReturnType(), method)));
                     }
                 }
 

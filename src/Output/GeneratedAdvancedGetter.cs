@@ -97,9 +97,7 @@ namespace JetBrains.MelbeTra.PsiGen.Output
 
         public override string generatePrototypeEnumerable(CodeWriter writer)
         {
-            // Reads myReturnType before CalcReturnType, so this relies on the return type having
-            // been calculated already.
-            if (myIsHidden || !myReturnType.Item2) return "";
+            if (myIsHidden || !getReturnType().Item2) return "";
 
             CalcReturnType();
             return writer.ExpandTemplateToString("GetterPrototype", getContextForPrototypeEnumerable());

@@ -22,7 +22,7 @@ namespace JetBrains.MelbeTra.PsiGen.Output
     /// </summary>
     public string generate(CodeWriter printer)
     {
-      return myType.Item1.GetGeneratedText() + " " + myName + "=" + myInitialValue;
+      return myType.Item1.GetGeneratedText() + " " + myName + "=" + myInitialValue.GetGeneratedText();
     }
 
     public string getName()

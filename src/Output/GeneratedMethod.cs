@@ -269,7 +269,7 @@ namespace JetBrains.MelbeTra.PsiGen.Output {
 
         List<Role> roles = lastNonterminal.GetRolesByConstantName(leaveElement.ChildRole);
         // No matching role only reports an error. resultType then stays null, and the semantic
-        // conversion below would dereference it.
+        // conversion below is skipped.
         if (!roles.Any()) {
           lastNonterminal.Grammar.GetDiagnostics().addError(SourceLine, string.Format("Nonterminal {0} does not have children with role {1}", lastNonterminal.Name, leaveElement.ChildRole));
         }
@@ -286,7 +286,7 @@ namespace JetBrains.MelbeTra.PsiGen.Output {
 
       // The semantic conversion runs before the custom override, so a custom type is used exactly
       // as given.
-      if (isSemantic()) {
+      if (isSemantic() && resultType != null) {
         resultType = resultType.GetSemanticType();
       }
 

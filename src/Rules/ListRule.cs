@@ -129,9 +129,7 @@ namespace JetBrains.MelbeTra.PsiGen.Rules
 
     public override bool psiFirstHasEpsilon()
     {
-      // Uses firstHasEpsilon rather than psiFirstHasEpsilon of the element, unlike the other
-      // first-set calls here.
-      return GetSubRule().firstHasEpsilon();
+      return GetSubRule().psiFirstHasEpsilon();
     }
 
     public override void PsiFirst(HashSet<Symbol> result)

@@ -79,10 +79,20 @@ namespace JetBrains.MelbeTra.PsiGen.Rules {
                 Stack<NonterminalRule> context = new Stack<NonterminalRule>();
                 context.Push(this);
                 Rule rule = myNonterminal.Rule.expandPrivateNonterminals(parameterBinding, context);
-                replaceBy(rule);
-                // Reduce runs on the replacement, not on this rule, because this node has already
-                // been detached by replaceBy.
-                rule.reduce();
+                // A body skipped in the tree expands to nothing, so the reference is dropped from
+                // its parent like a skipped subrule.
+                if (rule == null)
+                {
+                    if (myParentRule != null)
+                        myParentRule.SubRules.Remove(this);
+                }
+                else
+                {
+                    replaceBy(rule);
+                    // Reduce runs on the replacement, not on this rule, because this node has
+                    // already been detached by replaceBy.
+                    rule.reduce();
+                }
                 context.Pop();
                 UnbindParameters(parameterBinding);
             }

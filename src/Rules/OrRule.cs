@@ -110,9 +110,8 @@ namespace JetBrains.MelbeTra.PsiGen.Rules
             bool anySub = SubRules.Any();
             bool epsilon = false;
 
-            // Nullable alternatives become the final else branch, since they can match without
-            // consuming a token. If there are several, each gets its own else branch after the
-            // first.
+            // The first nullable alternative becomes the final else branch, since it can match
+            // without consuming a token; a later nullable alternative could never be reached.
             if (anySub) {
                 foreach (Rule sub in SubRules)
                 {
@@ -127,6 +126,7 @@ namespace JetBrains.MelbeTra.PsiGen.Rules
                     }
                     first = false;
                     epsilon = true;
+                    break;
                 }
             }
 
@@ -136,7 +136,7 @@ namespace JetBrains.MelbeTra.PsiGen.Rules
                 if (anySub)
                     sb.Append(" else {\n");
                 string[] phantoms = getPhantoms();
-                if (phantoms.Length > 0) {
+                if (phantoms != null && phantoms.Length > 0) {
                     // generate "phantom error" element
                     sb.Append(Rule.generateErrorElementForPhantoms("", phantoms, printer));
                     sb.Append(generateTreeAdd(printer));

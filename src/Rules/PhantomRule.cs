@@ -48,8 +48,8 @@ namespace JetBrains.MelbeTra.PsiGen.Rules
                     return null;
                 }
                 referPos = curNonterm.GetOwner().GetParameterPosition(referencedName);
-                // A name that is neither a formal parameter nor a declared label is reported; the
-                // loop then keeps going, with position -1 for the next lookup.
+                // A name that is neither a formal parameter nor a declared label is reported, and
+                // the walk stops there.
                 if (referPos == -1) {
                     // not a formal parameter... maybe a rule declared label?
                     if (curNonterm.GetOwner().IsLabelDefined(referencedName)) {
@@ -59,6 +59,7 @@ namespace JetBrains.MelbeTra.PsiGen.Rules
                     }
                     GetOwner().Grammar.GetDiagnostics().addError(
                         this, "Cannot find symbol " + referencedName + " in the nonterminal " + curNonterm.GetOwner().Name);
+                    break;
                 }
             }
             newPhantomRule.myReferencedName = referencedName;

@@ -53,6 +53,20 @@ group : LPAREN ( expr<ITEM, Items> )* RPAREN ;
       Assert.AreEqual(0, run.Files.Length);
     }
 
+    [TestCase("doc extras { get { methodName = \"Title\" path = <doc:HEAD/head:NONE> interface = \"semantic\" }; }\n"
+              + "  : head<HEAD, Head> ;\nhead : NAME ;\n",
+              "test.psi(1): error: Nonterminal head does not have children with role NONE")]
+    [TestCase("s : #z: A q[z] ;\nprivate q [A x] : r[w] ;\nprivate r [A y] : &y B<END, End> ;\n",
+              "test.psi(3): error: Cannot find symbol w in the nonterminal q")]
+    public void ReportsAWrongNameInTheTreePhaseWithoutFailing(string grammar, string error)
+    {
+      // -v also prints the stack trace of a failure.
+      RunResult run = GeneratorRun.Run(grammar, "-v");
+      Assert.AreEqual(1, run.ExitCode);
+      StringAssert.Contains(error, run.Err);
+      StringAssert.DoesNotContain("   at ", run.Err);
+    }
+
     [Test]
     public void VerbosePrintsTheFollowSets()
     {

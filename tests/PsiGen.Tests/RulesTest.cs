@@ -33,6 +33,15 @@ namespace JetBrains.MelbeTra.PsiGen
       GeneratorRun.AssertParses(parser);
     }
 
+    [Test]
+    public void TwoNullableAlternativesGiveOneElseBranch()
+    {
+      RunResult run = GeneratorRun.Run("options { parserClassName = \"P\"; parserPackage = \"Q\"; psiStubsPackageName = \"T\"; }\n"
+                                       + "s : ( (X<X, X>)? | (Y<Y, Y>)? ) E;\n");
+      Assert.AreEqual(0, run.ExitCode, run.Err);
+      GeneratorRun.AssertParses(run.Read("P.cs"));
+    }
+
     private static string Names(System.Collections.Generic.IEnumerable<TerminalOccurence> occurences)
     {
       return string.Join(" ", occurences.Select(o => o.ToString()).OrderBy(n => n, System.StringComparer.Ordinal));

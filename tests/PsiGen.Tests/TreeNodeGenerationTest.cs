@@ -44,5 +44,24 @@ namespace JetBrains.MelbeTra.PsiGen
         "if (next == (TreeElement) anchor) found = true;", "public void RemoveItem(D.Tree.IItem param)" })
         StringAssert.Contains(text, node);
     }
+
+    [Test]
+    public void SemanticPathGetterGetsASetter()
+    {
+      RunResult run = GeneratorRun.Run(Grammar.Replace("\"ChildRole\";", "\"ChildRole\"; \"sourceInterfaceNameSuffix\" = \"Node\";")
+                                         .Replace("doc extras", "doc options { hasSemanticInterface; } extras")
+                                         .Replace("title : STRING", "title options { hasSemanticInterface; } : STRING")
+                                         .Replace("header:TITLE>", "header:TITLE> interface = \"semantic\""));
+      Assert.AreEqual(0, run.ExitCode, run.Err);
+      StringAssert.Contains("D.Tree.ITitle SetHeaderTitle(D.Tree.ITitle param);", run.Read("IDoc.cs"));
+    }
+
+    [Test]
+    public void PrivateNonterminalSkippedInTheTreeAddsNoChild()
+    {
+      RunResult run = GeneratorRun.Run(Grammar.Replace("item : NAME ;", "item : NAME pad ;\nprivate pad : !(SPACE) ;"));
+      Assert.AreEqual(0, run.ExitCode, run.Err);
+      StringAssert.DoesNotContain("Pad", run.Read("Item.cs"));
+    }
   }
 }
