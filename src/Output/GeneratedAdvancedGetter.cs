@@ -99,7 +99,6 @@ namespace JetBrains.MelbeTra.PsiGen.Output
         {
             if (myIsHidden || !getReturnType().Item2) return "";
 
-            CalcReturnType();
             return writer.ExpandTemplateToString("GetterPrototype", getContextForPrototypeEnumerable());
         }
 
