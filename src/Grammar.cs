@@ -137,8 +137,7 @@ namespace JetBrains.MelbeTra.PsiGen {
 
         methods.Add(nonterminal.GenerateParser(helper, printer) + "\n"
                     + nonterminal.generateErrorHandler(helper, printer));
-        var specialChecks = nonterminal.Rule.getSpecialChecks();
-        specialCheckingMethods.addAll(specialChecks);
+        specialCheckingMethods.addAll(nonterminal.Rule.getSpecialChecks());
       }
 
       var specialCheckList = new List<string>();
@@ -270,46 +269,36 @@ namespace JetBrains.MelbeTra.PsiGen {
     }
 
     private void Transform() {
-      Nonterminal nonterminal;
-
       // Every nonterminal is prepared before any rule is transformed, so no transformation runs
       // against an unprepared nonterminal.
-      foreach (var nt in GetNonterminals()) {
-        nonterminal = nt;
+      foreach (var nonterminal in GetNonterminals()) {
         nonterminal.PrepareToTransform();
       }
 
-      foreach (var nt in GetNonterminals()) {
-        nonterminal = nt;
+      foreach (var nonterminal in GetNonterminals()) {
         nonterminal.TransformRule();
       }
     }
 
     private void ComputeGenerationInfo() {
-      Nonterminal nonterminal;
-
       // Interfaces are computed last, after the concrete nonterminals have propagated their info,
       // so an interface can see what its implementations contributed. Auxiliary nonterminals never
       // pull methods up.
-      foreach (var nt in GetNonterminals()) {
-        nonterminal = nt;
+      foreach (var nonterminal in GetNonterminals()) {
         if (nonterminal.IsInterface) continue;
         nonterminal.ComputeGenerationInfo();
       }
 
-      foreach (var nt in GetNonterminals()) {
-        nonterminal = nt;
+      foreach (var nonterminal in GetNonterminals()) {
         nonterminal.PropagateGenerationInfo();
       }
 
-      foreach (var nt in GetNonterminals()) {
-        nonterminal = nt;
+      foreach (var nonterminal in GetNonterminals()) {
         if (!nonterminal.IsInterface) continue;
         nonterminal.ComputeGenerationInfo();
       }
 
-      foreach (var nt in GetNonterminals()) {
-        nonterminal = nt;
+      foreach (var nonterminal in GetNonterminals()) {
         if (nonterminal.IsAuxiliary())
           continue;
         nonterminal.PullUpMethods();
@@ -323,8 +312,7 @@ namespace JetBrains.MelbeTra.PsiGen {
       var followTails = new Dictionary<Nonterminal, HashSet<NonterminalTail>>();
       var res = new Dictionary<Nonterminal, TerminalSet>();
 
-      foreach (var nt in GetNonterminals()) {
-        var node = nt;
+      foreach (var node in GetNonterminals()) {
         res.Add(node, new TerminalSet(new HashSet<TerminalOccurence>(), true));
 
         var tails = new HashSet<NonterminalTail>();
@@ -363,8 +351,7 @@ namespace JetBrains.MelbeTra.PsiGen {
 
       // Grammar-declared additions and exclusions are applied only after the fixed point, so they
       // do not spread into the follows of other nonterminals.
-      foreach (var nt in GetNonterminals()) {
-        var node = nt;
+      foreach (var node in GetNonterminals()) {
         var ntFollow = res[node];
         ntFollow.TerminalOccurences.addAll(node.AdditionalFollows);
         ntFollow.TerminalOccurences.removeAll(node.NotInFollows);
@@ -437,32 +424,32 @@ namespace JetBrains.MelbeTra.PsiGen {
       // Only concrete nonterminals consume an index, so abstract ones leave no gaps in the C#
       // numbering.
       var ntIndex = baseNodeTypeIndex;
-      foreach (var ntInterface in GetNonterminals()) {
-        if (ntInterface.DoesNotProduceElementType()) continue;
-        if (ntInterface.IsAbstract) {
-          if (ntInterface.CustomElementTypeSet != null) continue;
-          if (ntInterface.CustomElementType != null) {
+      foreach (var nonterminal in GetNonterminals()) {
+        if (nonterminal.DoesNotProduceElementType()) continue;
+        if (nonterminal.IsAbstract) {
+          if (nonterminal.CustomElementTypeSet != null) continue;
+          if (nonterminal.CustomElementType != null) {
             if (!TargetLanguage.isTargetCSharp()) {
-              declarations.Add(ntInterface.GetElementType() + " = " + ntInterface.CustomElementType);
+              declarations.Add(nonterminal.GetElementType() + " = " + nonterminal.CustomElementType);
             }
             else {
               var context = new VelocityContext();
-              context.Put("constname", ntInterface.GetElementType());
-              context.Put("othername", ntInterface.CustomElementType);
+              context.Put("constname", nonterminal.GetElementType());
+              context.Put("othername", nonterminal.CustomElementType);
               declarations.Add(writer.ExpandTemplateToString("ElementType.AbstractConst", context));
             }
           }
           else {
             // The first character of the element type name is removed before the predefined
             // lookup.
-            var alreadyDefinedTokenType = TryToLocatePredefinedTokenType(ntInterface.GetElementType().Substring(1));
+            var alreadyDefinedTokenType = TryToLocatePredefinedTokenType(nonterminal.GetElementType().Substring(1));
 
             if (!alreadyDefinedTokenType.Equals("")) {
               if (!TargetLanguage.isTargetCSharp()) {
-                declarations.Add(ntInterface.GetElementType() + " = " + alreadyDefinedTokenType);
+                declarations.Add(nonterminal.GetElementType() + " = " + alreadyDefinedTokenType);
               } else {
                 var context = new VelocityContext();
-                context.Put("constname", ntInterface.GetElementType());
+                context.Put("constname", nonterminal.GetElementType());
                 context.Put("othername", alreadyDefinedTokenType);
                 declarations.Add(writer.ExpandTemplateToString("ElementType.AbstractConst", context));
               }
@@ -471,12 +458,12 @@ namespace JetBrains.MelbeTra.PsiGen {
         }
         else {
           if (TargetLanguage.isTargetCSharp()) {
-            declarations.Add(GetCSharpElementType(ntInterface, ntIndex++, writer));
+            declarations.Add(GetCSharpElementType(nonterminal, ntIndex++, writer));
           }
           else {
-            declarations.Add(getJavaElementType(ntInterface));
+            declarations.Add(getJavaElementType(nonterminal));
           }
-          lastElementType = ntInterface.GetElementType();
+          lastElementType = nonterminal.GetElementType();
         }
       }
       VelocityContext context2 = new VelocityContext();
@@ -545,11 +532,11 @@ namespace JetBrains.MelbeTra.PsiGen {
     /// result node. A cycle in those links would make this loop forever.
     /// </summary>
     private Nonterminal GetResultNonterminal(Nonterminal nt) {
-      var rule = nt;
-      while (rule.ResultNonterminal != null)
-        rule = rule.ResultNonterminal;
+      var result = nt;
+      while (result.ResultNonterminal != null)
+        result = result.ResultNonterminal;
 
-      return rule;
+      return result;
     }
 
     private String GetPsiStubName(Nonterminal nt) {
@@ -639,8 +626,7 @@ namespace JetBrains.MelbeTra.PsiGen {
     /// rule; otherwise processing of that nonterminal stops at the first such reference.
     /// </summary>
     public void ElminateRecursion() {
-      foreach (var nt in GetNonterminals()) {
-        var nonterminal = nt;
+      foreach (var nonterminal in GetNonterminals()) {
         if (nonterminal.DoesNotProduceStub()) continue;
         var firstSymbols1 = new HashSet<Symbol>();
         nonterminal.Rule.PsiFirst(firstSymbols1);
@@ -831,8 +817,7 @@ namespace JetBrains.MelbeTra.PsiGen {
               multiple = true;
           }
         }
-        var p = new Derivation(list);
-        Paths.Add(p);
+        Paths.Add(new Derivation(list));
       }
     }
 
@@ -966,8 +951,8 @@ namespace JetBrains.MelbeTra.PsiGen {
       /// as LastElement and Split read the list from the other end instead.
       /// </summary>
       public Path Invert() {
-        var reversedPathElements = new List<PathElem>(PathElements);
-        return new Path(reversedPathElements, !myIsLeftToRight);
+        var copiedPathElements = new List<PathElem>(PathElements);
+        return new Path(copiedPathElements, !myIsLeftToRight);
       }
 
       public override String ToString() {
@@ -1280,7 +1265,7 @@ namespace JetBrains.MelbeTra.PsiGen {
       }
 
       public String GenerateFollowsFailure(HashSet<Terminal> expectedTerminals, CodeWriter outputStream) {
-        return GenerateSyntaxError("FollowsFailure", expectedTerminals.Cast<Symbol>(), outputStream, false);
+        return GenerateSyntaxError("FollowsFailure", expectedTerminals, outputStream, false);
       }
 
       public String GenerateUnmatchedToken(HashSet<Symbol> expectedSymbols, CodeWriter outputStream, bool discardResult) {
@@ -1346,8 +1331,7 @@ namespace JetBrains.MelbeTra.PsiGen {
 
         context.Put("errmsg", errorMessageStringBuilder.ToString());
 
-        var exceptionText = outputStream.ExpandTemplateToString("Grammar.SyntaxError", context);
-        return exceptionText;
+        return outputStream.ExpandTemplateToString("Grammar.SyntaxError", context);
       }
     }
 
@@ -1395,7 +1379,7 @@ namespace JetBrains.MelbeTra.PsiGen {
 
     public void GenerateEmptyArrays(CodeWriter writer) {
       var context = new VelocityContext();
-      var emptyArraysHashSet = new List<EmptyArray>();
+      var emptyArrayList = new List<EmptyArray>();
 
       context.Put("stubpackage", Options.PsiInterfacePackageName);
 
@@ -1404,20 +1388,20 @@ namespace JetBrains.MelbeTra.PsiGen {
           continue;
 
         var type = NonterminalNamedValueType.createTypeForSymbol(nt, false);
-        emptyArraysHashSet.Add(new EmptyArray(type));
+        emptyArrayList.Add(new EmptyArray(type));
 
         if (nt.HasSemanticInterface()) {
           var semanticType = NonterminalNamedValueType.createTypeForSymbol(nt, true);
-          emptyArraysHashSet.Add(new EmptyArray(semanticType));
+          emptyArrayList.Add(new EmptyArray(semanticType));
         }
       }
-      emptyArraysHashSet.Add(new EmptyArray(TerminalNamedValueType.TOKEN_TYPE));
-      emptyArraysHashSet.Add(new EmptyArray(NamedValueTypeConsts.SOURCE_ROOT_TYPE));
-      emptyArraysHashSet.Add(new EmptyArray(NamedValueTypeConsts.SEMANTIC_ROOT_TYPE));
+      emptyArrayList.Add(new EmptyArray(TerminalNamedValueType.TOKEN_TYPE));
+      emptyArrayList.Add(new EmptyArray(NamedValueTypeConsts.SOURCE_ROOT_TYPE));
+      emptyArrayList.Add(new EmptyArray(NamedValueTypeConsts.SEMANTIC_ROOT_TYPE));
 
       // Duplicates are removed by variable name through EmptyArray equality, then the result is
       // sorted by name for stable output.
-      var allDifferentTypes = new HashSet<EmptyArray>(emptyArraysHashSet);
+      var allDifferentTypes = new HashSet<EmptyArray>(emptyArrayList);
       var emptyArrays = new List<EmptyArray>(allDifferentTypes);
       emptyArrays.Sort((EmptyArray a, EmptyArray b) => a.CompareTo(b));
 

@@ -1198,7 +1198,7 @@ _loop4_breakloop:;
 				n1 = LT(1);
 				match(STRING_LITERAL);
 				match(SEMI);
-				nt.IsCustomVisit = n1.getText();
+				nt.CustomVisit = n1.getText();
 				break;
 			}
 			case LITERAL_customNavigator:

@@ -141,7 +141,7 @@ namespace JetBrains.MelbeTra.PsiGen
         public MultilevelParserGenerator MultilevelParserGenerator { get; set; }
         public string CustomElementTypeSet { get; set; }
 
-        public string IsCustomVisit { get; set; }
+        public string CustomVisit { get; set; }
 
         public HashSet<TerminalOccurence> AdditionalFollows { get; private set; }
 
@@ -563,12 +563,11 @@ namespace JetBrains.MelbeTra.PsiGen
             while (supers.Any())
             {
                 var count = 0;
-                foreach (Nonterminal outer in supers)
+                foreach (Nonterminal candidate in supers)
                 {
-                    Nonterminal temp = outer;
-                    if (temp.IsSuperNonterminalFor(nts))
+                    if (candidate.IsSuperNonterminalFor(nts))
                     {
-                        result = temp;
+                        result = candidate;
                         count++;
                     }
                 }
@@ -578,10 +577,9 @@ namespace JetBrains.MelbeTra.PsiGen
                 }
                 result = null;
                 var otherSet = new HashSet<Nonterminal>();
-                foreach (Nonterminal outer in supers)
+                foreach (Nonterminal candidate in supers)
                 {
-                    Nonterminal temp = outer;
-                    foreach (Nonterminal sup in temp.GetSuperNonterminals())
+                    foreach (Nonterminal sup in candidate.GetSuperNonterminals())
                     {
                         otherSet.Add(sup);
                     }
@@ -779,7 +777,7 @@ namespace JetBrains.MelbeTra.PsiGen
             }
             else
             {
-                HashSet<Label> previousLabels2 = null;
+                HashSet<Label> allLabels = null;
                 List<NonterminalRule> rules = new List<NonterminalRule>();
                 getExtendingNonterminalRules(myRule, rules);
 
@@ -788,18 +786,18 @@ namespace JetBrains.MelbeTra.PsiGen
                     NonterminalRule rule = rules[i];
                     List<Label> labels = rule.GetNonterminal().GetLabels();
                     HashSet<Label> currentSet = new HashSet<Label>(labels);
-                    if (previousLabels2 == null)
+                    if (allLabels == null)
                     {
-                        previousLabels2 = currentSet;
+                        allLabels = currentSet;
                     }
                     else
                     {
-                        previousLabels2.AddRange(currentSet);
+                        allLabels.AddRange(currentSet);
                     }
                 }
-                if (previousLabels2 != null)
+                if (allLabels != null)
                 {
-                    result.AddRange(previousLabels2);
+                    result.AddRange(allLabels);
                 }
             }
 
@@ -1357,11 +1355,9 @@ namespace JetBrains.MelbeTra.PsiGen
         {
             if (mySuperNonterminals == null)
             {
-                Grammar grammar = Grammar;
-                List<Nonterminal> nonterminals = grammar.GetNonterminals();
-                var caster = new List<Nonterminal>();
+                var supers = new List<Nonterminal>();
 
-                foreach (Nonterminal nt in nonterminals)
+                foreach (Nonterminal nt in Grammar.GetNonterminals())
                 {
                     Nonterminal[] exts = nt.GetExtendingNonterminals();
                     // GetExtendingNonterminals returns an empty array for non-interfaces, so a
@@ -1371,11 +1367,11 @@ namespace JetBrains.MelbeTra.PsiGen
                         Nonterminal ext = exts[i];
                         if (ext == this)
                         {
-                            caster.Add(nt);
+                            supers.Add(nt);
                         }
                     }
                 }
-                mySuperNonterminals = caster.ToArray();
+                mySuperNonterminals = supers.ToArray();
             }
         }
 
@@ -1435,7 +1431,7 @@ namespace JetBrains.MelbeTra.PsiGen
             context.Put("name", Name);
             context.Put("type", GetFqSourcePsiInterfaceName());
             context.Put("visit", GetVisitMethodName());
-            context.Put("customvisit", IsCustomVisit ?? "");
+            context.Put("customvisit", CustomVisit ?? "");
             context.Put("supervisit", parent != null ? parent.GetVisitMethodName() : "");
             context.Put("visitsuffix", Grammar.Options.VisitorMethodSuffixName);
 
@@ -1677,15 +1673,15 @@ namespace JetBrains.MelbeTra.PsiGen
             context.Put("eltype", GetElementType());
             context.Put("eltypeinterface", Grammar.Options.GetElementTypeInterfaceFqName());
 
-            var succs = new List<Symbol>();
+            var leaves = new List<Symbol>();
             var types = new List<String>();
             // Leaves are sorted so the generated set has a stable order from run to run.
-            GetAllExtendingLeaves(succs);
+            GetAllExtendingLeaves(leaves);
             // Every leaf is cast to Nonterminal. GetAllExtendingLeaves adds only nonterminals.
-            succs.Sort((a, b) => a.CompareTo(b));
-            for (int i = 0; i < Enumerable.Count(succs); i++)
+            leaves.Sort((a, b) => a.CompareTo(b));
+            for (int i = 0; i < Enumerable.Count(leaves); i++)
             {
-                Nonterminal nt = (Nonterminal)succs[i];
+                Nonterminal nt = (Nonterminal)leaves[i];
                 types.Add(nt.GetElementType());
             }
 
@@ -1720,10 +1716,10 @@ namespace JetBrains.MelbeTra.PsiGen
                 roleTypes[role] = type;
             }
             
-            foreach (KeyValuePair<Role, INamedValueType> level in roleTypes)
+            foreach (KeyValuePair<Role, INamedValueType> entry in roleTypes)
             {
-                Role role = level.Key;
-                INamedValueType type = level.Value;
+                Role role = entry.Key;
+                INamedValueType type = entry.Value;
                 string writeElement = Rule.generateCreateElementWithRole(writer, role, new TraversalContext(false));
                 // Roles for which the rule produces no creation code get no creator.
                 if (writeElement == null)
@@ -2077,13 +2073,13 @@ namespace JetBrains.MelbeTra.PsiGen
                 var returnType = role.getGetterType();
                 // The getter's type is widened to plural when the role is an array role, even if
                 // the role type itself is singular.
-                var semanticGetter = new GeneratedGetter(myOwner, getter, MakeArrayPossibly(returnType, role), role);
+                var roleGetter = new GeneratedGetter(myOwner, getter, MakeArrayPossibly(returnType, role), role);
 
-                myConstantNameToGetterMap[role.ConstantName] = semanticGetter;
-                AddMethod(semanticGetter);
+                myConstantNameToGetterMap[role.ConstantName] = roleGetter;
+                AddMethod(roleGetter);
                 // A semantic getter also gets a source-level twin, named with a "Node" suffix,
                 // that returns the source type.
-                if (semanticGetter.isSemantic())
+                if (roleGetter.isSemantic())
                 {
                     INamedValueType sourceType = returnType.Item1.GetSourceType();
                     Tuple<INamedValueType, bool> newReturnType = MakeArrayPossibly(new Tuple<INamedValueType, bool>(sourceType, returnType.Item2), role);
@@ -2163,9 +2159,8 @@ namespace JetBrains.MelbeTra.PsiGen
             {
                 HashSet<GeneratedMethod> semImplicit = new HashSet<GeneratedMethod>();
                 HashSet<GeneratedMethod> sourceImplicit = new HashSet<GeneratedMethod>();
-                foreach (GeneratedMethod generatedMethod in mySemanticInterface.GetMethods())
+                foreach (GeneratedMethod method in mySemanticInterface.GetMethods())
                 {
-                    GeneratedMethod method = generatedMethod;
                     if (!ProducesNavigationMethod(method))
                     {
                         continue;
@@ -2194,9 +2189,8 @@ namespace JetBrains.MelbeTra.PsiGen
                     }
                 }
 
-                foreach (GeneratedMethod generatedMethod in mySourceInterface.GetMethods())
+                foreach (GeneratedMethod method in mySourceInterface.GetMethods())
                 {
-                    GeneratedMethod method = generatedMethod;
                     if (!ProducesNavigationMethod(method))
                     {
                         continue;
@@ -2232,16 +2226,14 @@ namespace JetBrains.MelbeTra.PsiGen
 
                 // Implicit methods are added only after both scans, so the loops above do not see
                 // methods added during the scan.
-                foreach (GeneratedMethod meth in semImplicit)
+                foreach (GeneratedMethod method in semImplicit)
                 {
-                    GeneratedMethod method = meth;
                     mySemanticInterface.AddMethod(method);
                     myStubClass.AddMethod(method);
                 }
 
-                foreach (GeneratedMethod meth in sourceImplicit)
+                foreach (GeneratedMethod method in sourceImplicit)
                 {
-                    GeneratedMethod method = meth;
                     mySourceInterface.AddMethod(method);
                     myStubClass.AddMethod(method);
                 }

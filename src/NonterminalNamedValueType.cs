@@ -32,11 +32,11 @@ namespace JetBrains.MelbeTra.PsiGen {
       }
       NonterminalNamedValueType other = (NonterminalNamedValueType) t;
       Nonterminal commonSuperNonterminal = Nonterminal.FindCommonSuperNonterminal(getNonterminal(), other.getNonterminal());
-      bool isSemntc = myIsSemantic || other.myIsSemantic;
+      bool isSemantic = myIsSemantic || other.myIsSemantic;
       if (commonSuperNonterminal != null) {
-        return new NonterminalNamedValueType(commonSuperNonterminal, isSemntc);
+        return new NonterminalNamedValueType(commonSuperNonterminal, isSemantic);
       }
-      return isSemntc ? NamedValueTypeConsts.SEMANTIC_ROOT_TYPE : NamedValueTypeConsts.SOURCE_ROOT_TYPE;
+      return isSemantic ? NamedValueTypeConsts.SEMANTIC_ROOT_TYPE : NamedValueTypeConsts.SOURCE_ROOT_TYPE;
     }
 
     public INamedValueType GetSemanticType() {

@@ -288,8 +288,7 @@ namespace JetBrains.MelbeTra.PsiGen
         {
             String refererenceName = myPhantomRule.getReferencedName();
             INamedValueType type = Rule.GetOwner().GetNameToTypeMap()[refererenceName];
-            INamedValueType result = isSemantic() ? type.GetSemanticType() : type.GetSourceType();
-            return result;
+            return isSemantic() ? type.GetSemanticType() : type.GetSourceType();
         }
 
         /// <summary>
@@ -371,7 +370,7 @@ namespace JetBrains.MelbeTra.PsiGen
             }
             else
             {
-                myValueType = NonterminalNamedValueType.createTypeForSymbol((Symbol)nt, this);
+                myValueType = NonterminalNamedValueType.createTypeForSymbol(nt, this);
                 if (isSemantic())
                 {
                     // Converts to the semantic type only after the source type has been built from
