@@ -25,7 +25,7 @@ namespace JetBrains.MelbeTra.PsiGen.Rules
     {
       mySeparator = separator;
       mySeparatorSigleton = new HashSet<TerminalOccurence>();
-      mySeparatorSigleton.Add(new TerminalOccurence(separator, (string) null));
+      mySeparatorSigleton.Add(new TerminalOccurence(separator, null));
       mySeparatorRule = new TerminalRule(separator, role);
       addSubRule(mySeparatorRule);
       mySeparatorRule.SetReturnTypeForRole();
@@ -88,8 +88,7 @@ namespace JetBrains.MelbeTra.PsiGen.Rules
 
     public override void First(HashSet<TerminalOccurence> result)
     {
-      Rule subrule = GetSubRule();
-      subrule.First(result);
+      GetSubRule().First(result);
     }
 
     /// <summary>
@@ -105,9 +104,9 @@ namespace JetBrains.MelbeTra.PsiGen.Rules
 
       // Holds the first-k sequences of one separator followed by the element, the unit repeated
       // after the first element.
-      var terminalsMulDplus = new HashSet<KSeq>();
+      var separatorThenElement = new HashSet<KSeq>();
       KSeq.Append(
-          terminalsMulDplus, 
+          separatorThenElement, 
           new HashSet<KSeq> { new KSeq(new TerminalOccurence(mySeparator)) },
           kplus
       );
@@ -119,7 +118,7 @@ namespace JetBrains.MelbeTra.PsiGen.Rules
       {
         kapp.addAll(kprev);
         var next = new HashSet<KSeq>();
-        if (!KSeq.Append(next, kprev, terminalsMulDplus)) {
+        if (!KSeq.Append(next, kprev, separatorThenElement)) {
           result.addAll(kapp);
           return;
         }
@@ -139,8 +138,7 @@ namespace JetBrains.MelbeTra.PsiGen.Rules
 
     public override string generateCreateElementWithRole(CodeWriter printer, Role role, TraversalContext context)
     {
-      Rule subrule = GetSubRule();
-      return subrule.generateCreateElementWithRole(printer, role, context);
+      return GetSubRule().generateCreateElementWithRole(printer, role, context);
     }
 
     public override string generateGetChildRole(CodeWriter printer)

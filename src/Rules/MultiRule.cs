@@ -22,16 +22,16 @@ namespace JetBrains.MelbeTra.PsiGen.Rules
     /// <param name="list">The list to fill.</param>
     public override void roles(List<Role> list)
     {
-      var subrule = new List<Role>();
-      GetSubRule().roles(subrule);
+      var subRoles = new List<Role>();
+      GetSubRule().roles(subRoles);
 
-      for (int i = 0; i < subrule.Count; i++)
+      for (int i = 0; i < subRoles.Count; i++)
       {
-        Role currentProperty = subrule[i];
+        Role currentProperty = subRoles[i];
         // Roles are marked as arrays in place, so the same Role objects elsewhere see the change.
         currentProperty.setArray(true);
       }
-      foreach (Role prop in subrule)
+      foreach (Role prop in subRoles)
         list.Add(prop);
     }
 

@@ -31,7 +31,7 @@ namespace JetBrains.MelbeTra.PsiGen.Rules {
         private string[] myPhantoms;
 
         public NonterminalRule(Nonterminal nonterminal)
-            : this(nonterminal, (string) null, new string[0], (Role) null, new string[0]) {
+            : this(nonterminal, null, new string[0], null, new string[0]) {
         }
 
         public NonterminalRule(Nonterminal nonterminal, string labelName, string[] para, Role role, string[] roleParams)
@@ -178,20 +178,20 @@ namespace JetBrains.MelbeTra.PsiGen.Rules {
                 map.Add(p.getName(), myParams[i]);
             }
             string[] subphantoms = myNonterminal.GetPhantoms();
-            List<string> n = new List<string>();
+            List<string> renamedPhantoms = new List<string>();
             // Only phantoms naming a formal parameter survive, renamed to the argument passed
             // here; all others are dropped. Example: formal p bound to argument x turns phantom p
             // into x.
             for (int i = 0; i < subphantoms.Length; i++) {
                 string ph = subphantoms[i];
-                string m = map.TryGetValue(ph);
-                if (m != null) {
-                    n.Add(m);
+                string argument = map.TryGetValue(ph);
+                if (argument != null) {
+                    renamedPhantoms.Add(argument);
                 }
             }
-            myPhantoms = n.ToArray();
+            myPhantoms = renamedPhantoms.ToArray();
             myReentered = false;
-            return n.ToArray();
+            return renamedPhantoms.ToArray();
         }
 
         /// <summary>

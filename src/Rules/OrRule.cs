@@ -202,10 +202,10 @@ namespace JetBrains.MelbeTra.PsiGen.Rules
             List<Rule> lst = SubRules;
             List<string> actionlist = new List<string>();
             bool first = true;
-            bool finishHere = false;
-            foreach (Rule g in lst)
+            bool anyMayBeEmpty = false;
+            foreach (Rule rule in lst)
             {
-                HashSet<Symbol> firstSet = g.GetPsiFirst();
+                HashSet<Symbol> firstSet = rule.GetPsiFirst();
                 StringBuilder buffA = new StringBuilder();
 
                 string lookahead = Rule.GeneratePsiLookahead(Owner.Grammar, firstSet, printer, false);
@@ -218,25 +218,24 @@ namespace JetBrains.MelbeTra.PsiGen.Rules
                     buffA.Append("if (");
                     buffA.Append(lookahead);
                     buffA.Append(") {\n");
-                    buffA.Append(g.generateGetChildRole(printer) + "\n");
+                    buffA.Append(rule.generateGetChildRole(printer) + "\n");
                     buffA.Append("}\n");
                     actionlist.Add(buffA.ToString());
                     first = false;
                 }
                 // If any alternative can be empty in the tree, the template is told not to finish
                 // here.
-                finishHere = finishHere || g.psiFirstHasEpsilon();
+                anyMayBeEmpty = anyMayBeEmpty || rule.psiFirstHasEpsilon();
             }
 
             VelocityContext c = new VelocityContext();
             c.Put("actionlist", actionlist);
-            c.Put("finish", finishHere ? "no" : "yes");
+            c.Put("finish", anyMayBeEmpty ? "no" : "yes");
             return printer.ExpandTemplateToString("OrRule.GetChildRole", c);
         }
 
         public override void PsiFirst(HashSet<Symbol> result) {
-            List<Rule> lst = SubRules;
-            foreach (Rule r in lst) {
+            foreach (Rule r in SubRules) {
                 r.PsiFirst(result);
             }
         }
@@ -265,8 +264,7 @@ namespace JetBrains.MelbeTra.PsiGen.Rules
         }
 
         public override bool psiFirstHasEpsilon() {
-            List<Rule> lst = SubRules;
-            foreach (Rule r in lst) {
+            foreach (Rule r in SubRules) {
                 if (r.psiFirstHasEpsilon()) {
                     return true;
                 }
@@ -279,8 +277,7 @@ namespace JetBrains.MelbeTra.PsiGen.Rules
         }
 
         public override void GetTrailingLeafRules(ICollection<Rule> collection) {
-            List<Rule> lst = SubRules;
-            foreach (Rule rule in lst)
+            foreach (Rule rule in SubRules)
                 rule.GetTrailingLeafRules(collection);
         }
     }

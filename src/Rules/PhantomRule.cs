@@ -21,9 +21,9 @@ namespace JetBrains.MelbeTra.PsiGen.Rules
         private bool myIsOptional;
         private string myReferencedName;
 
-        public PhantomRule(string expression, Role role)
+        public PhantomRule(string referencedName, Role role)
             : base(role) {
-            myReferencedName = expression;
+            myReferencedName = referencedName;
         }
 
         public override void SetReturnTypeForRole() {

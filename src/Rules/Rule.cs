@@ -96,17 +96,15 @@ namespace JetBrains.MelbeTra.PsiGen.Rules
       // enumerating it would throw.
       foreach (var rule in SubRules.ToList())
       {
-        var r = rule;
-        if (r.isSkipInTree())
-          removables.Add(r);
+        if (rule.isSkipInTree())
+          removables.Add(rule);
         else
-          r.reduce();
+          rule.reduce();
       }
 
       foreach (var toRemove in removables)
       {
-        var r = toRemove;
-        SubRules.Remove(r);
+        SubRules.Remove(toRemove);
       }
     }
 
@@ -127,8 +125,7 @@ namespace JetBrains.MelbeTra.PsiGen.Rules
     /// <param name="rule">The rule.</param>
     private void setSubRule(Rule rule)
     {
-      var list = new List<Rule> {rule};
-      setSubRules(list);
+      setSubRules(new List<Rule> {rule});
     }
 
     /// <summary>
@@ -169,8 +166,7 @@ namespace JetBrains.MelbeTra.PsiGen.Rules
       // the tree.
       for (int i = 0; i < SubRules.Count(); i++)
       {
-        Rule rule = SubRules[i];
-        rule.setSkipInTree(value);
+        SubRules[i].setSkipInTree(value);
       }
     }
 
@@ -329,8 +325,7 @@ namespace JetBrains.MelbeTra.PsiGen.Rules
 
     protected virtual void specialCheckings(HashSet<string> result)
     {
-      List<Rule> rules = SubRules;
-      foreach (Rule rule in rules)
+      foreach (Rule rule in SubRules)
       {
         rule.specialCheckings(result);
       }
@@ -453,11 +448,9 @@ namespace JetBrains.MelbeTra.PsiGen.Rules
     /// <param name="value">if set to <c>true</c> [is optional].</param>
     public virtual void setIsOptional(bool value)
     {
-      List<Rule> rules = SubRules;
-      for (int i = 0; i < rules.Count(); i++)
+      for (int i = 0; i < SubRules.Count(); i++)
       {
-        Rule rule = rules[i];
-        rule.setIsOptional(value);
+        SubRules[i].setIsOptional(value);
       }
     }
 
@@ -503,9 +496,9 @@ namespace JetBrains.MelbeTra.PsiGen.Rules
       return myParentRule;
     }
 
-    public void setParentRule(Rule myParent)
+    public void setParentRule(Rule parentRule)
     {
-      myParentRule = myParent;
+      myParentRule = parentRule;
     }
 
     /// <summary>
@@ -537,19 +530,17 @@ namespace JetBrains.MelbeTra.PsiGen.Rules
       var result = new Nonterminal.RoleInfo();
       foreach (Rule rule in SubRules)
       {
-        Nonterminal.RoleInfo roleInfo = rule.calcRoleInfo();
-        result.JoinWith(roleInfo);
+        result.JoinWith(rule.calcRoleInfo());
       }
       return result;
     }
 
     public override List<GrammarEdge> GetInEdges()
     {
-      var edges = new List<GrammarEdge>
+      return new List<GrammarEdge>
           {
             new GrammarEdge(GetOwner(), this)
           };
-      return edges;
     }
 
     public virtual void FindPathsToRoles(HashSet<List<Rule>> pathSet, ICollection<Role> roles)
