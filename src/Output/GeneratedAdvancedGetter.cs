@@ -56,8 +56,7 @@ namespace JetBrains.MelbeTra.PsiGen.Output
         public bool IsTopDownGetter()
         {
             Tuple<Grammar.Path, Grammar.Path> splitResult = myGrammarPath.Split(myStartNonterminal);
-            var path = splitResult.Item1;
-            return path.PathElements.Count() == 0;
+            return splitResult.Item1.PathElements.Count() == 0;
         }
 
         public bool IsHidden()
@@ -71,8 +70,7 @@ namespace JetBrains.MelbeTra.PsiGen.Output
         public bool IsBottomUpGetter()
         {
             Tuple<Grammar.Path, Grammar.Path> splitResult = myGrammarPath.Split(myStartNonterminal);
-            var path = splitResult.Item2;
-            return path.PathElements.Count() == 0;
+            return splitResult.Item2.PathElements.Count() == 0;
         }
 
         public override void CalcReturnType()

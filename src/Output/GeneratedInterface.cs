@@ -79,8 +79,7 @@ namespace JetBrains.MelbeTra.PsiGen.Output
       var methodsList = new List<Dictionary<string, GeneratedMethod>>(interfaces.Length);
       for (int i = 0; i < interfaces.Length; i++)
       {
-        Dictionary<string, GeneratedMethod> methods = interfaces[i].myMethods;
-        methodsList.Add(methods);
+        methodsList.Add(interfaces[i].myMethods);
       }
       result.myMethods = GeneratedMethod.FindCommonMethods(methodsList);
       return result;

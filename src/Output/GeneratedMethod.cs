@@ -63,13 +63,12 @@ namespace JetBrains.MelbeTra.PsiGen.Output {
       foreach(string key in result.Keys.ToList()) {
         List<GeneratedMethod> methodsOfInterest = new List<GeneratedMethod>();
         for (int i = 0; i < methodSet.Count; i++) {
-          Dictionary<string, GeneratedMethod> methodsOfInterestDictionary = methodSet[i];
-          GeneratedMethod methodOfInterest = methodsOfInterestDictionary.TryGetValue(key);
+          GeneratedMethod methodOfInterest = methodSet[i].TryGetValue(key);
           if (methodOfInterest != null) methodsOfInterest.Add(methodOfInterest);
         }
-        GeneratedMethod result2 = GeneratedMethod.unifyReturnType(methodsOfInterest);
-        if (result2 != null) {
-          result[key] = result2;
+        GeneratedMethod unified = GeneratedMethod.unifyReturnType(methodsOfInterest);
+        if (unified != null) {
+          result[key] = unified;
         } else {
           result.Remove(key);
         }
@@ -248,8 +247,7 @@ namespace JetBrains.MelbeTra.PsiGen.Output {
     protected Tuple<INamedValueType, bool> CalcReturnType(INamedValueType customReturnType) {
       PathElem leaveElement = GrammarPath.LastElement;
       Nonterminal lastNonterminal = leaveElement.Nonterminal;
-      Tuple<Path, Path> x = GrammarPath.Split(myStartNonterminal);
-      Path xup = x.Item2;
+      Path xup = GrammarPath.Split(myStartNonterminal).Item2;
       INamedValueType resultType = null;
       bool resultMultiple = false;
       if (xup.PathElements.Any()) {
@@ -341,9 +339,7 @@ namespace JetBrains.MelbeTra.PsiGen.Output {
             break;
           }
         }
-        // The template gets its own copy of the flag.
-        bool optimizedCopy = optimized;
-        context.Put("stepDown", new TopDownPathExpander(0, this, optimizedCopy, enumerable, toptodown, writer).expand());
+        context.Put("stepDown", new TopDownPathExpander(0, this, optimized, enumerable, toptodown, writer).expand());
       }
       else if (enumerable)
       {
@@ -436,8 +432,8 @@ namespace JetBrains.MelbeTra.PsiGen.Output {
     /// exception.
     /// </summary>
     public int CompareTo(object o) {
-      GeneratedMethod result = (GeneratedMethod)o;
-      return getName().CompareTo(result.getName());
+      GeneratedMethod other = (GeneratedMethod)o;
+      return getName().CompareTo(other.getName());
     }
 
     public bool isSingleStep() {

@@ -18,9 +18,7 @@ namespace JetBrains.MelbeTra.PsiGen.Output
     public override string generate(CodeWriter writer)
     {
       // Remover body uses the same context as its prototype.
-      var context = GetContextForPrototype();
-
-      return writer.ExpandTemplateToString("Remover", context);
+      return writer.ExpandTemplateToString("Remover", GetContextForPrototype());
     }
 
     public override bool isSemantic()

@@ -85,10 +85,10 @@ namespace JetBrains.MelbeTra.PsiGen.Output
 
           StringBuilder ruleCode = new StringBuilder();
           HashSet<Symbol> psiFirst = rule.GetPsiFirst();
-          string pl = Rule.GeneratePsiLookahead(myOwner.myStartNonterminal.Grammar, psiFirst, myContext.getCodeWriter(), true);
+          string lookahead = Rule.GeneratePsiLookahead(myOwner.myStartNonterminal.Grammar, psiFirst, myContext.getCodeWriter(), true);
           // Alternatives with an empty lookahead are dropped entirely, and only emitted ones
           // affect "else" chaining.
-          if (!string.IsNullOrEmpty(pl))
+          if (!string.IsNullOrEmpty(lookahead))
           {
             if (!isFirst)
             {
@@ -96,7 +96,7 @@ namespace JetBrains.MelbeTra.PsiGen.Output
             }
             ruleCode.Append("if (");
 
-            ruleCode.Append(pl);
+            ruleCode.Append(lookahead);
 
             ruleCode.Append(") {\n");
             ruleCode.Append(rule.accept(this) + "\n");
@@ -221,15 +221,14 @@ namespace JetBrains.MelbeTra.PsiGen.Output
       // nonterminal's own setter.
       if (GrammarPath.PathElements.Count > 1)
       {
-        Grammar.Path currentPath = GrammarPath;
-        Tuple<Grammar.Path, Grammar.Path> split = currentPath.Split(myStartNonterminal);
+        Tuple<Grammar.Path, Grammar.Path> split = GrammarPath.Split(myStartNonterminal);
         Grammar.PathElem[] pathForSetters = split.Item1.GetPathAsArray();
         Grammar.PathElem[] pathForGetters = split.Item2.GetPathAsArray();
 
-        var stepUpBuilder = new List<string>();
+        var stepsUp = new List<string>();
         for (int i = 0; i < pathForSetters.Length; i++)
         {
-          stepUpBuilder.Add(pathForSetters[i].Nonterminal.GetFqSourcePsiInterfaceName());
+          stepsUp.Add(pathForSetters[i].Nonterminal.GetFqSourcePsiInterfaceName());
         }
 
         var stepsDown = new List<string>();
@@ -257,14 +256,14 @@ namespace JetBrains.MelbeTra.PsiGen.Output
           context.Put("setter", generatedSetter.getName());
           context.Put("paramtype", generatedSetter.getReturnType().Item1.GetGeneratedText());
         }
-        context.Put("stepsUp", stepUpBuilder);
+        context.Put("stepsUp", stepsUp);
         context.Put("stepsDown", stepsDown);
 
         return writer.ExpandTemplateToString("Setter.Complex", context);
       }
       else
       {
-        var pathEnds = new HashSet<List<Rule>>();
+        var paths = new HashSet<List<Rule>>();
 
         List<Role> rolesList = myStartNonterminal.GetRolesByConstantName(GrammarPath.LastElement.ChildRole);
         var rolesOfInterest = new HashSet<Role>(rolesList);
@@ -291,9 +290,9 @@ namespace JetBrains.MelbeTra.PsiGen.Output
           }
         }
 
-        myStartNonterminal.Rule.FindPathsToRoles(pathEnds, rolesOfInterest);
+        myStartNonterminal.Rule.FindPathsToRoles(paths, rolesOfInterest);
 
-        var visitor = new MyRuleVisitor(pathEnds, new GenerationContext(writer, context), this);
+        var visitor = new MyRuleVisitor(paths, new GenerationContext(writer, context), this);
         context.Put("rule", myStartNonterminal.Rule.accept(visitor));
 
         return writer.ExpandTemplateToString("Setter", context);

@@ -279,15 +279,15 @@ namespace JetBrains.MelbeTra.PsiGen.Output
                 if (isAfterRuleOfInterest()) return "";
                 HashSet<Symbol> psiFirst = r.GetSubRule().GetPsiFirst();
                 var context = new VelocityContext();
-                string p = Rule.GeneratePsiLookahead(myOwner.myStartNonterminal.Grammar, psiFirst,
+                string lookahead = Rule.GeneratePsiLookahead(myOwner.myStartNonterminal.Grammar, psiFirst,
                                                             myContext.getCodeWriter(), true);
                 // An empty lookahead is reported but still passed to the template, so the
                 // generated loop condition will be empty.
-                if (string.IsNullOrEmpty(p))
+                if (string.IsNullOrEmpty(lookahead))
                 {
                     Program.ErrorWriter.WriteLine("Error, no lookahead");
                 }
-                context.Put("lookahead", p);
+                context.Put("lookahead", lookahead);
                 context.Put("subrule", r.GetSubRule().accept(this));
                 return myContext.getCodeWriter().ExpandTemplateToString("StarRule.GetChildRole", context);
             }

@@ -28,8 +28,8 @@ namespace JetBrains.MelbeTra.PsiGen
 
     private int Type(string name)
     {
-      FieldInfo type = myCode.GetType("Calc.Tree.Impl.TokenType").GetField(name) ?? myCode.GetType("Calc.Tree.Impl.ElementType").GetField(name);
-      return (int) type.GetValue(null);
+      FieldInfo field = myCode.GetType("Calc.Tree.Impl.TokenType").GetField(name) ?? myCode.GetType("Calc.Tree.Impl.ElementType").GetField(name);
+      return (int) field.GetValue(null);
     }
 
     private dynamic Parser(string text)
